@@ -127,7 +127,7 @@ public class CockController : MonoBehaviour
                 {
                     // A used stall reveals the variation the thief left in; variations are copied
                     // by position, so both lists must line up in order.
-                    if (nearbyStall.PointType != POINT_TYPE.SINK && nearbyStall.DefAfterUse)
+                    if (nearbyStall.PointType != WayPoint.PointTypeEnum.Default && nearbyStall.DefAfterUse)
                     {
                         var index = 0;
                         foreach (var element in rememberedDefinition.Definitions)
@@ -238,7 +238,7 @@ public class CockController : MonoBehaviour
         var wayPoints = GameController.Get().WayPoints;
         foreach (var current in wayPoints)
         {
-            if (!current || current.PointType == POINT_TYPE.SINK)
+            if (!current || current.PointType == WayPoint.PointTypeEnum.Default)
             {
                 continue;
             }

@@ -215,7 +215,7 @@ public class ThiefController : MonoBehaviour
         //Loop and find the closest point
         foreach (WayPoint point in GameController.Get().WayPoints)
         {
-            if (point && point.PointType != WayPoint.PointTypeEnum.StallNRegular)
+            if (point && point.PointType != WayPoint.PointTypeEnum.Default)
             {
                 if (onlyNotUsed)
                 {
