@@ -80,10 +80,10 @@ public static class Play
 		{
 			var thief = game.Thief.GetComponent<ThiefController>();
 			o.AppendLine($"thief {At(thief.transform)} look {Look(thief.MyCharacterDefinition)} facing {(thief.MyCharacterDefinition.transform.localScale.x < 0 ? "right" : "left")}" +
-				(thief.GetComponent<Collider2D>().enabled ? "" : " collider off") + (thief.FootPrints.Count > 0 ? $" footprints {thief.FootPrints.Count}" : ""));
+				(thief.GetComponent<Collider2D>().enabled ? "" : " collider off") + (thief.FootPrints.Count > 0 ? $" footprints {thief.FootPrints.Count}" : "") + Sound(thief));
 		}
 		if (game.Cook)
-			o.AppendLine($"cook {At(game.Cook.transform)} look {Look(game.Cook.GetComponent<CockController>().MyCharacterDefinition)}");
+			o.AppendLine($"cook {At(game.Cook.transform)} look {Look(game.Cook.GetComponent<CockController>().MyCharacterDefinition)}{Sound(game.Cook.transform)}");
 		if (game.RememberedDefinition)
 			o.AppendLine($"portrait look {Look(game.RememberedDefinition.GetComponent<CharacterDefinition>())}{(game.RememberedDefinition.activeInHierarchy ? "" : " (hidden)")}");
 		foreach (var visitor in level.Visitors.Where(v => v))
@@ -95,14 +95,16 @@ public static class Play
 		o.AppendLine("points: " + string.Join(", ", level.Points.Where(p => p).Select(p =>
 			$"{p.name}{(p.PointType == WayPoint.PointTypeEnum.Default ? "" : " " + p.PointType + " " + At(p.transform))} " +
 			$"{ColorName(p.GetComponent<SpriteRenderer>().color)}{(p.CurrentNPC ? " held by " + p.CurrentNPC.name : "")}" +
-			(p.WasUsed ? $" used at {p.UsedAtTimeSinceStartStamp:0.00}" : "") + (p.WasQuery ? " asked" : ""))));
+			(p.WasUsed ? $" used at {p.UsedAtTimeSinceStartStamp:0.00} saw {Look(p.DefAfterUse)}" : "") + (p.WasQuery ? " asked" : ""))));
 		var cook = game.Cook ? game.Cook.GetComponent<CockController>() : null;
 		if (cook && cook.TargetPoint)
 			o.AppendLine($"target {At(cook.TargetPoint.transform)} arrow {At(cook.TargetArrow.transform)}");
 		foreach (var root in Engine.Roots)
 		{
 			var sprite = root.GetComponent<SpriteRenderer>();
-			if (root.GetComponent<FootPrintImte>())
+			if (root.name == "CoalEffect")
+				o.AppendLine($"dust {At(root.transform)}");
+			else if (root.GetComponent<FootPrintImte>())
 				o.AppendLine($"footprint shown {At(root.transform)}");
 			else if (root.name == "New Game Object" && sprite && sprite.sprite)
 				o.AppendLine($"sprite {sprite.sprite.name} {ColorName(sprite.color)} {At(root.transform)}");
@@ -116,6 +118,8 @@ public static class Play
 			o.AppendLine("bubbles: " + string.Join(", ", bubbles.Select(b => $"{b.GetComponent<FollowObject>().Target.name} at {At(b.transform)}")));
 		return o.ToString();
 	}
+
+	static string Sound(Component who) => who.GetComponent<AudioSource>().lastOneShot ? " last sound " + who.GetComponent<AudioSource>().lastOneShot.name : "";
 
 	static string ColorName(Color c) => c == Color.red ? "red" : c == Color.green ? "green" : c == Color.magenta ? "magenta" : "white";
 }

@@ -26,12 +26,18 @@ public static class Match
 	/// <summary>Lets the rest of the thief's turn run out, then closes the cook's tutorial.</summary>
 	public static void CookTurn()
 	{
-		while (Game.CurrentPhase == GAMEPHASE.THIEFPHASE)
-			Play.Run("wait 50");
-		Play.Run("press CockTutorial");
+		while (Game.CurrentPhase != GAMEPHASE.COOKPHASE)
+			Play.Run("wait 10");
+		Assert.DoesNotContain("not pressed", Play.Run("press CockTutorial"));
 	}
 
-	public static void Put(GameObject who, Vector3 where) => who.transform.position = where;
+	/// <summary>Places someone, body included, as a teleport does.</summary>
+	public static void Put(GameObject who, Vector3 where)
+	{
+		who.transform.position = where;
+		if (who.GetComponent<Rigidbody2D>())
+			who.GetComponent<Rigidbody2D>().MovePosition(where);
+	}
 }
 
 public class MatchTests

@@ -31,7 +31,17 @@ namespace UnityEngine
 
 	public class Rigidbody2D : Component
 	{
-		public void MovePosition(Vector2 position) => transform.position = new Vector3(position.x, position.y, transform.position.z);
+		Vector2? target;
+
+		/// <summary>Moves x and y, keeping z, at the next physics step (after the FixedUpdate pass).</summary>
+		public void MovePosition(Vector2 position) => target = position;
+
+		internal void Step()
+		{
+			if (target.HasValue)
+				transform.position = new Vector3(target.Value.x, target.Value.y, transform.position.z);
+			target = null;
+		}
 	}
 
 	public class Collider2D : Behaviour { }

@@ -31,7 +31,7 @@ namespace UnityEngine
 			level();
 		}
 
-		/// <summary>One frame: Start, FixedUpdate (while time runs), Update, LateUpdate, then due destroys and a pending load.</summary>
+		/// <summary>One frame: Start, FixedUpdate and the physics step (while time runs), Update, LateUpdate, then due destroys and a pending load.</summary>
 		public static void Frame()
 		{
 			Time.unscaledDeltaTime = 0.02f;
@@ -47,7 +47,12 @@ namespace UnityEngine
 					Call(b, "Start");
 				}
 			if (Time.timeScale > 0f)
+			{
 				Pass(all, "FixedUpdate");
+				foreach (var root in roots.ToArray())
+					foreach (var body in root.GetComponentsInChildren<Rigidbody2D>())
+						body.Step();
+			}
 			Pass(all, "Update");
 			Pass(all, "LateUpdate");
 			Input.EndFrame();
