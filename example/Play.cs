@@ -88,6 +88,8 @@ public static class Play
 			o.AppendLine($"portrait look {Look(game.RememberedDefinition.GetComponent<CharacterDefinition>())}{(game.RememberedDefinition.activeInHierarchy ? "" : " (hidden)")}");
 		foreach (var visitor in level.Visitors.Where(v => v))
 		{
+			if (game.CurrentPhase == GAMEPHASE.INTRO)
+				o.AppendLine($"{visitor.name} route {string.Join(" > ", visitor.WayPoints.Select(p => p.name))}");
 			var sensor = visitor.GetComponent<Sensor>();
 			o.AppendLine($"{visitor.name} {At(visitor.transform)} look {Look(visitor.MyCharacterDefinition)}" +
 				(sensor ? " remembers " + string.Join(", ", sensor.Memory.Select(m => Look(m.Def) + " at " + m.LastThiefPosition)) : ""));

@@ -15,9 +15,10 @@ public static class Match
 	public static string Look(CharacterDefinition d) => string.Join("/", d.Definitions.Select(e => e.VariationID));
 
 	/// <summary>A new match in the thief's turn with both tutorials closed and time running.</summary>
-	public static void ThiefTurn(int seed = 1)
+	public static void ThiefTurn(int seed = 1, bool keepLevel = false)
 	{
-		Level.Load(seed);
+		if (!keepLevel)
+			Level.Load(seed);
 		Play.Run("wait 3");
 		Play.Run("press GeneralTutorial");
 		Play.Run("press ThiefTutorial");
