@@ -147,7 +147,7 @@ public class Level
 			g.FailWrongSpeech = "That was not the thief...";
 			g.WinSpeech1 = "Got you, thief!";
 			g.WinSpeech2 = "Fine, here are your dumplings.";
-			g.WinSpeech3 = "Dinner is saved!";
+			g.WinSpeech3 = "Next time I'll be faster...";
 			g.ThiefMusic = Clip("ThiefMusic"); g.CookMusic = Clip("CookMusic"); g.AccusationSND = Clip("Accusation");
 			g.AccusationWrongSND = Clip("AccusationWrong"); g.AnswerPositiveSND = Clip("AnswerPositive"); g.AnswerNegativeSND = Clip("AnswerNegative");
 			g.ClothesChangeSND = Clip("ClothesChange"); g.CockQuestionSND = Clip("CockQuestion"); g.CockStepsSND = Clip("CockSteps");

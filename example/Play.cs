@@ -74,7 +74,7 @@ public static class Play
 		var tutorial = new[] { game.GeneralTutorial, game.ThiefTutorial, game.CockTutorial }.FirstOrDefault(t => t && t.activeInHierarchy);
 		o.AppendLine($"phase {game.CurrentPhase} | timer {game.TurnTimeText.text} | time " +
 			(Time.timeScale > 0 ? "running" : "stopped" + (tutorial ? " by " + tutorial.name : "")) +
-			(game.ClockSource.isPlaying ? " | clock ticking" : "") +
+			(game.ClockSource.isPlaying ? " | clock ticking" : "") + $" | camera {At(Camera.main.transform)}" +
 			(game.BlackScreen.activeInHierarchy ? $" | black screen {game.BlackScreen.GetComponent<RawImage>().color.a:0.00}" : ""));
 		if (game.Thief)
 		{
@@ -111,6 +111,8 @@ public static class Play
 			else if (root.name == "New Game Object" && sprite && sprite.sprite)
 				o.AppendLine($"sprite {sprite.sprite.name} {ColorName(sprite.color)} {At(root.transform)}");
 		}
+		if (cook && cook.QuestionedGuy)
+			o.AppendLine($"accused {cook.QuestionedGuy.name}{(cook.QuestionedGuy.GetComponentInChildren<Animator>().GetBool("Item") ? ", item shown" : "")}");
 		if (game.CookWinScreen.activeInHierarchy) o.AppendLine("WIN SCREEN");
 		if (game.CookFailScreen.activeInHierarchy) o.AppendLine("FAIL SCREEN");
 		var bubbles = level.Canvas.GetComponentsInChildren<FollowObject>().Select(f => f.gameObject).ToList();

@@ -422,7 +422,7 @@ public class GameController : MonoBehaviour
 							//UIs
 							CookFailScreen.SetActive(true);
 							
-							Cook.GetComponent<Speech>().Speak(FailTimeSpeech);
+							Cook.GetComponent<Speech>().Speak(FailWrongSpeech);
 						}
 						
 					}

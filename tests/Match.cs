@@ -33,6 +33,11 @@ public static class Match
 	}
 
 	/// <summary>Places someone, body included, as a teleport does.</summary>
+	public static WayPoint Stall(WayPoint.PointTypeEnum kind) => Level.Current.Points.First(p => p.PointType == kind);
+
+	/// <summary>The text of the last bubble that someone spoke.</summary>
+	public static string Said(Component who) => who.GetComponent<Speech>().LastDialogue.GetComponentInChildren<UnityEngine.UI.Text>().text;
+
 	public static void Put(GameObject who, Vector3 where)
 	{
 		who.transform.position = where;

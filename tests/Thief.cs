@@ -5,9 +5,7 @@ using Xunit;
 
 public class ThiefTests
 {
-	static WayPoint Stall(WayPoint.PointTypeEnum kind) => Level.Current.Points.First(p => p.PointType == kind);
 	static CharacterDefinition Look => Match.Thief.MyCharacterDefinition;
-	static string Said(Component who) => who.GetComponent<Speech>().LastDialogue.GetComponentInChildren<Text>().text;
 
 	[Fact]
 	public void ThiefMovesAndHisPathReplaysInTheCookTurn()
@@ -34,14 +32,14 @@ public class ThiefTests
 		for (int i = 1; i < thief.FootPrints.Count; i++)
 			Assert.True((thief.FootPrints[i] - thief.FootPrints[i - 1]).magnitude > thief.FootPrintInterval);
 		Play.Run("wait 80");
-		Assert.Contains(Said(thief), Match.Game.StopTexts);
+		Assert.Contains(Match.Said(thief), Match.Game.StopTexts);
 	}
 
 	[Fact]
 	public void StallGivesItsPartANewVariationAndKeepsWhatItSaw()
 	{
 		Match.ThiefTurn();
-		var barber = Stall(WayPoint.PointTypeEnum.StallWithBarber);
+		var barber = Match.Stall(WayPoint.PointTypeEnum.StallWithBarber);
 		var start = Match.Look(Look);
 		Play.Run("e");
 		Assert.Equal(start, Match.Look(Look));
@@ -53,7 +51,7 @@ public class ThiefTests
 		Assert.NotEqual(start.Split('/')[1], now.Split('/')[1]);
 		Assert.True(barber.WasUsed);
 		Assert.Contains("dust", screen);
-		Assert.Contains(Said(Match.Thief), Match.Game.ChangeClothesTexts);
+		Assert.Contains(Match.Said(Match.Thief), Match.Game.ChangeClothesTexts);
 		Play.Run("press ChangeClothes");
 		Assert.NotEqual(now, Match.Look(Look));
 		Assert.Equal(now, Match.Look(barber.DefAfterUse));
@@ -63,7 +61,7 @@ public class ThiefTests
 	public void EachPartChangesOnceAndAUsedStallIsNotOfferedAgain()
 	{
 		Match.ThiefTurn();
-		var hats = Stall(WayPoint.PointTypeEnum.StallWithHats);
+		var hats = Match.Stall(WayPoint.PointTypeEnum.StallWithHats);
 		var secondHats = Object.Instantiate(hats.gameObject, hats.transform.position + new Vector3(0, -2, 0), Quaternion.identity).GetComponent<WayPoint>();
 		Match.Put(Match.Game.Thief, hats.transform.position);
 		Play.Run("e");
@@ -74,7 +72,7 @@ public class ThiefTests
 		Assert.False(secondHats.WasUsed);
 
 		// The used hat stall is nearer than the barber stall, yet the barber's is the one offered.
-		var barber = Stall(WayPoint.PointTypeEnum.StallWithBarber);
+		var barber = Match.Stall(WayPoint.PointTypeEnum.StallWithBarber);
 		Match.Put(barber.gameObject, hats.transform.position + new Vector3(0.8f, 0, 0));
 		Match.Put(Match.Game.Thief, hats.transform.position + new Vector3(0.1f, 0, 0));
 		Play.Run("e");
