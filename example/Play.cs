@@ -86,6 +86,9 @@ public static class Play
 			o.AppendLine($"cook {At(game.Cook.transform)} look {Look(game.Cook.GetComponent<CockController>().MyCharacterDefinition)}{Sound(game.Cook.transform)}");
 		if (game.RememberedDefinition)
 			o.AppendLine($"portrait look {Look(game.RememberedDefinition.GetComponent<CharacterDefinition>())}{(game.RememberedDefinition.activeInHierarchy ? "" : " (hidden)")}");
+		if (game.CurrentPhase == GAMEPHASE.INTRO)
+			o.AppendLine($"decor: {level.Ground.transform.childCount - 1} ground tiles, {string.Join(", ", level.Flowers.GetComponentsInChildren<SpriteRenderer>().Select(r => r.name))} on, " +
+				$"spawn marker sprite {(level.SpawnMarker.GetComponent<SpriteRenderer>().enabled ? "shown" : "hidden")}");
 		foreach (var visitor in level.Visitors.Where(v => v))
 		{
 			if (game.CurrentPhase == GAMEPHASE.INTRO)

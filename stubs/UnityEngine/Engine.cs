@@ -234,7 +234,6 @@ namespace UnityEngine
 		public static float deltaTime;
 		public static float unscaledDeltaTime;
 		public static float timeScale = 1f;
-		public static float time => (float)Engine.clock;
 	}
 
 	public enum KeyCode { None, E, Q, Escape }
