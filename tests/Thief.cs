@@ -130,7 +130,7 @@ public class ThiefTests
 		Match.ThiefTurn();
 		var start = Match.Look(Look).Split('/');
 		Play.Run("press ChangeClothes");
-		Assert.Equal(1, Match.Look(Look).Split('/').Where((v, i) => v != start[i]).Count());
+		Assert.Single(Match.Look(Look).Split('/').Where((v, i) => v != start[i]));
 		Assert.Contains("not interactable", Play.Run("press ChangeClothes"));
 
 		var visitor = Level.Current.Visitors[1];
