@@ -62,7 +62,8 @@ public static class Play
 
 	static string At(Transform t) => $"({t.position.x:0.00}, {t.position.y:0.00})";
 
-	static string Look(CharacterDefinition d) => d ? string.Join("/", d.Definitions.Select(e => e.VariationID)) : "-";
+	/// <summary>A look as the variation of each part, hat/hair/clothes.</summary>
+	public static string Look(CharacterDefinition d) => d ? string.Join("/", d.Definitions.Select(e => e.VariationID)) : "-";
 
 	static string Show(string note)
 	{

@@ -54,7 +54,7 @@ public class CookTests
 		var sensor = Level.Current.Visitors[0].GetComponent<Sensor>();
 		sensor.Range = 100f;
 		var hats = AskHatStallInTheCookTurn();
-		Assert.Equal(Match.Look(hats.DefAfterUse), Match.Look(Portrait));
+		Assert.Equal(Play.Look(hats.DefAfterUse), Play.Look(Portrait));
 		Assert.True(hats.WasQuery);
 
 		var witness = Level.Current.Visitors[0];
@@ -73,9 +73,9 @@ public class CookTests
 		Level.Load(2);
 		AskHatStallInTheCookTurn();
 		Portrait.ChangeVariation(Portrait.Definitions[0]);
-		var look = Match.Look(Portrait);
+		var look = Play.Look(Portrait);
 		Play.Run("e");
-		Assert.Equal(look, Match.Look(Portrait));
+		Assert.Equal(look, Play.Look(Portrait));
 
 		var blind = Level.Current.Visitors[2].GetComponent<Sensor>();
 		blind.Range = 0f;
@@ -200,7 +200,7 @@ public class CookTests
 		Play.Run("press TenthSense");
 		Assert.Equal(thief, cook.TargetPoint.transform.position);
 		Play.Run("press Wanted");
-		Assert.Equal(Match.Look(Match.Thief.MyCharacterDefinition), Match.Look(Portrait));
+		Assert.Equal(Play.Look(Match.Thief.MyCharacterDefinition), Play.Look(Portrait));
 		Play.Run("press GoodCynk");
 		Assert.Equal(Match.Game.UsedSkillSND, cook.GetComponent<AudioSource>().lastOneShot);
 		foreach (var skill in new[] { "FootPrintItem", "TenthSense", "Wanted", "GoodCynk" })

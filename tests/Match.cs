@@ -12,8 +12,6 @@ public static class Match
 	public static ThiefController Thief => Game.Thief.GetComponent<ThiefController>();
 	public static CockController Cook => Game.Cook.GetComponent<CockController>();
 
-	public static string Look(CharacterDefinition d) => string.Join("/", d.Definitions.Select(e => e.VariationID));
-
 	/// <summary>A new match in the thief's turn with both tutorials closed and time running.</summary>
 	public static void ThiefTurn(int seed = 1, bool keepLevel = false)
 	{
@@ -58,7 +56,7 @@ public class MatchTests
 		Assert.Contains(Level.Current.Points, p => p.transform.position == game.Thief.transform.position);
 		Assert.True(game.GeneralTutorial.activeInHierarchy);
 		Assert.Equal(0f, Time.timeScale);
-		var start = Match.Look(Match.Thief.MyCharacterDefinition);
+		var start = Play.Look(Match.Thief.MyCharacterDefinition);
 
 		Assert.Contains("stopped by ThiefTutorial", Play.Run("press GeneralTutorial"));
 		Assert.Equal(0f, Time.timeScale);
@@ -70,13 +68,13 @@ public class MatchTests
 		Play.Run("press ChangeClothes");
 		Play.Run("wait 500");
 		Assert.True(game.ClockSource.isPlaying);
-		Assert.NotEqual(start, Match.Look(Match.Thief.MyCharacterDefinition));
+		Assert.NotEqual(start, Play.Look(Match.Thief.MyCharacterDefinition));
 
 		Play.Run("wait 500");
 		Assert.Equal(GAMEPHASE.COOKPHASE, game.CurrentPhase);
 		Assert.Contains(Level.Current.Points, p => p.transform.position == game.Cook.transform.position);
 		Assert.True(game.RememberedDefinition.activeInHierarchy);
-		Assert.Equal(start, Match.Look(game.RememberedDefinition.GetComponent<CharacterDefinition>()));
+		Assert.Equal(start, Play.Look(game.RememberedDefinition.GetComponent<CharacterDefinition>()));
 		Assert.True(game.CockTutorial.activeInHierarchy);
 		Assert.Equal(0f, Time.timeScale);
 		Play.Run("press CockTutorial");

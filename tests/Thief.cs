@@ -40,21 +40,21 @@ public class ThiefTests
 	{
 		Match.ThiefTurn();
 		var barber = Match.Stall(WayPoint.PointTypeEnum.StallWithBarber);
-		var start = Match.Look(Look);
+		var start = Play.Look(Look);
 		Play.Run("e");
-		Assert.Equal(start, Match.Look(Look));
+		Assert.Equal(start, Play.Look(Look));
 
 		Match.Put(Match.Game.Thief, barber.transform.position + new Vector3(0.5f, 0, 0));
 		var screen = Play.Run("e");
-		var now = Match.Look(Look);
+		var now = Play.Look(Look);
 		Assert.Equal(start.Split('/')[0] + "/" + start.Split('/')[2], now.Split('/')[0] + "/" + now.Split('/')[2]);
 		Assert.NotEqual(start.Split('/')[1], now.Split('/')[1]);
 		Assert.True(barber.WasUsed);
 		Assert.Contains("dust", screen);
 		Assert.Contains(Match.Said(Match.Thief), Match.Game.ChangeClothesTexts);
 		Play.Run("press ChangeClothes");
-		Assert.NotEqual(now, Match.Look(Look));
-		Assert.Equal(now, Match.Look(barber.DefAfterUse));
+		Assert.NotEqual(now, Play.Look(Look));
+		Assert.Equal(now, Play.Look(barber.DefAfterUse));
 	}
 
 	[Fact]
@@ -65,10 +65,10 @@ public class ThiefTests
 		var secondHats = Object.Instantiate(hats.gameObject, hats.transform.position + new Vector3(0, -2, 0), Quaternion.identity).GetComponent<WayPoint>();
 		Match.Put(Match.Game.Thief, hats.transform.position);
 		Play.Run("e");
-		var afterFirst = Match.Look(Look);
+		var afterFirst = Play.Look(Look);
 		Match.Put(Match.Game.Thief, secondHats.transform.position);
 		Play.Run("e");
-		Assert.Equal(afterFirst, Match.Look(Look));
+		Assert.Equal(afterFirst, Play.Look(Look));
 		Assert.False(secondHats.WasUsed);
 
 		// The used hat stall is nearer than the barber stall, yet the barber's is the one offered.
@@ -77,7 +77,7 @@ public class ThiefTests
 		Match.Put(Match.Game.Thief, hats.transform.position + new Vector3(0.1f, 0, 0));
 		Play.Run("e");
 		Assert.True(barber.WasUsed);
-		Assert.NotEqual(afterFirst.Split('/')[1], Match.Look(Look).Split('/')[1]);
+		Assert.NotEqual(afterFirst.Split('/')[1], Play.Look(Look).Split('/')[1]);
 	}
 
 	[Fact]
@@ -86,10 +86,10 @@ public class ThiefTests
 		Match.ThiefTurn();
 		var def = Look;
 		Play.Run("wait 1");
-		var start = Match.Look(def);
+		var start = Play.Look(def);
 		Play.Run("wait 49");
 		Play.Run("press ChangeClothes");
-		var changed = Match.Look(def);
+		var changed = Play.Look(def);
 		Assert.Collection(def.History, first => { }, second => { });
 		Assert.Equal(start, string.Join("/", def.History[0].VariationIDs));
 		Assert.Equal(changed, string.Join("/", def.History[1].VariationIDs));
@@ -109,12 +109,12 @@ public class ThiefTests
 
 		Match.CookTurn();
 		Play.Run("wait 1");
-		Assert.Equal(start, Match.Look(def));
+		Assert.Equal(start, Play.Look(def));
 		while (Match.Game.PhaseTimer + 0.02f < stamp)
 			Play.Run("wait 1");
-		Assert.Equal(start, Match.Look(def));
+		Assert.Equal(start, Play.Look(def));
 		Play.Run("wait 2");
-		Assert.Equal(changed, Match.Look(def));
+		Assert.Equal(changed, Play.Look(def));
 
 		for (int i = 0; i < 5; i++)
 		{
@@ -128,15 +128,15 @@ public class ThiefTests
 	public void ThiefSkillsWorkOnce()
 	{
 		Match.ThiefTurn();
-		var start = Match.Look(Look).Split('/');
+		var start = Play.Look(Look).Split('/');
 		Play.Run("press ChangeClothes");
-		Assert.Single(Match.Look(Look).Split('/').Where((v, i) => v != start[i]));
+		Assert.Single(Play.Look(Look).Split('/').Where((v, i) => v != start[i]));
 		Assert.Contains("not interactable", Play.Run("press ChangeClothes"));
 
 		var visitor = Level.Current.Visitors[1];
 		Match.Put(Match.Game.Thief, visitor.transform.position);
 		Play.Run("press IAmYourBro");
-		Assert.Equal(Match.Look(Look), Match.Look(visitor.MyCharacterDefinition));
+		Assert.Equal(Play.Look(Look), Play.Look(visitor.MyCharacterDefinition));
 		Assert.Equal(Match.Game.UsedSkillSND, Match.Thief.GetComponent<AudioSource>().lastOneShot);
 
 		Play.Run("press MagicTrick");
@@ -149,9 +149,9 @@ public class ThiefTests
 	{
 		Match.ThiefTurn();
 		Match.Put(Match.Game.Thief, new Vector3(0, -5, 0));
-		var looks = Level.Current.Visitors.Select(v => Match.Look(v.MyCharacterDefinition)).ToList();
+		var looks = Level.Current.Visitors.Select(v => Play.Look(v.MyCharacterDefinition)).ToList();
 		Play.Run("press IAmYourBro");
-		Assert.Equal(looks, Level.Current.Visitors.Select(v => Match.Look(v.MyCharacterDefinition)));
+		Assert.Equal(looks, Level.Current.Visitors.Select(v => Play.Look(v.MyCharacterDefinition)));
 		Assert.Equal(Match.Game.UsedSkillFailSND, Match.Thief.GetComponent<AudioSource>().lastOneShot);
 	}
 }

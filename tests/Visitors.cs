@@ -63,22 +63,22 @@ public class VisitorTests
 		Match.ThiefTurn(2);
 		var sensor = Level.Current.Visitors[0].GetComponent<Sensor>();
 		sensor.Range = 100f;
-		var startLook = Match.Look(Match.Thief.MyCharacterDefinition);
+		var startLook = Play.Look(Match.Thief.MyCharacterDefinition);
 		Play.Run("d 25");
 		Play.Run("press ChangeClothes");
-		var newLook = Match.Look(Match.Thief.MyCharacterDefinition);
+		var newLook = Play.Look(Match.Thief.MyCharacterDefinition);
 		// In this match no visitor wears either of the thief's looks.
-		Assert.DoesNotContain(Level.Current.Visitors, v => new[] { startLook, newLook }.Contains(Match.Look(v.MyCharacterDefinition)));
+		Assert.DoesNotContain(Level.Current.Visitors, v => new[] { startLook, newLook }.Contains(Play.Look(v.MyCharacterDefinition)));
 		Play.Run("d 25");
 		Assert.Empty(sensor.Memory);
 
 		Match.CookTurn();
 		Play.Run("wait 40");
 		var thief = Match.Game.Thief.transform.position;
-		var seen = Level.Current.Visitors.Select(v => Match.Look(v.MyCharacterDefinition)).Append(startLook).Append(newLook).Distinct();
-		Assert.Equal(seen.OrderBy(l => l), sensor.Memory.Select(m => Match.Look(m.Def)).OrderBy(l => l));
-		Assert.Equal(thief, sensor.Memory.Single(m => Match.Look(m.Def) == newLook).LastThiefPosition);
-		Assert.NotEqual(thief, sensor.Memory.Single(m => Match.Look(m.Def) == startLook).LastThiefPosition);
+		var seen = Level.Current.Visitors.Select(v => Play.Look(v.MyCharacterDefinition)).Append(startLook).Append(newLook).Distinct();
+		Assert.Equal(seen.OrderBy(l => l), sensor.Memory.Select(m => Play.Look(m.Def)).OrderBy(l => l));
+		Assert.Equal(thief, sensor.Memory.Single(m => Play.Look(m.Def) == newLook).LastThiefPosition);
+		Assert.NotEqual(thief, sensor.Memory.Single(m => Play.Look(m.Def) == startLook).LastThiefPosition);
 	}
 
 	[Fact]
@@ -95,6 +95,6 @@ public class VisitorTests
 		Match.CookTurn();
 		Play.Run("wait 1");
 		Assert.Single(sensor.Memory, m => m.Def.Compare(twin));
-		Assert.Equal(sensor.Memory.Count, sensor.Memory.Select(m => Match.Look(m.Def)).Distinct().Count());
+		Assert.Equal(sensor.Memory.Count, sensor.Memory.Select(m => Play.Look(m.Def)).Distinct().Count());
 	}
 }

@@ -2,6 +2,7 @@
 // is set (renderers, sprites, animator, audio, canvas). Nothing is drawn and no sound is played.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -84,12 +85,8 @@ namespace UnityEngine
 	{
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
 		{
-			var hits = new List<RaycastHit2D>();
-			foreach (var root in Engine.roots.ToArray())
-				foreach (var box in root.GetComponentsInChildren<BoxCollider2D>())
-					if (box.enabled && box.Crosses(origin, direction, distance))
-						hits.Add(new RaycastHit2D { collider = box });
-			return hits.ToArray();
+			return Engine.All<BoxCollider2D>().Where(box => box.enabled && box.Crosses(origin, direction, distance))
+				.Select(box => new RaycastHit2D { collider = box }).ToArray();
 		}
 	}
 

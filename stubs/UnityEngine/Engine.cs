@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -37,9 +38,7 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = 0.02f;
 			Time.deltaTime = 0.02f * Time.timeScale;
 			clock += Time.deltaTime;
-			var all = new List<Behaviour>();
-			foreach (var root in roots.ToArray())
-				all.AddRange(root.GetComponentsInChildren<Behaviour>());
+			var all = All<Behaviour>().ToList();
 			foreach (var b in all)
 				if (Live(b) && !b.started)
 				{
@@ -49,9 +48,8 @@ namespace UnityEngine
 			if (Time.timeScale > 0f)
 			{
 				Pass(all, "FixedUpdate");
-				foreach (var root in roots.ToArray())
-					foreach (var body in root.GetComponentsInChildren<Rigidbody2D>())
-						body.Step();
+				foreach (var body in All<Rigidbody2D>())
+					body.Step();
 			}
 			Pass(all, "Update");
 			Pass(all, "LateUpdate");
@@ -118,14 +116,10 @@ namespace UnityEngine
 				SyncTree(child.gameObject);
 		}
 
-		internal static T Find<T>(Func<T, bool> match) where T : Object
-		{
-			foreach (var root in roots.ToArray())
-				foreach (var c in root.GetComponentsInChildren<Component>())
-					if (c is T found && !c.destroyed && match(found))
-						return found;
-			return null;
-		}
+		/// <summary>Every T on an active object, root by root, each depth first.</summary>
+		internal static IEnumerable<T> All<T>() => roots.ToArray().SelectMany(root => root.GetComponentsInChildren<T>());
+
+		internal static T Find<T>(Func<T, bool> match) where T : Object => All<T>().FirstOrDefault(found => !found.destroyed && match(found));
 
 		internal static void ScheduleDestroy(GameObject obj, float t)
 		{
