@@ -84,6 +84,7 @@ public class CharacterDefinition : MonoBehaviour {
 	
 	void Start()
 	{		
+		PrevPosition = transform.position;
 		UpdateState();
 		WasStart = true;
 	}
@@ -150,6 +151,7 @@ public class CharacterDefinition : MonoBehaviour {
 			{
 				ChangeVariation(def, def.VariationID);
 			}
+			WasFirstUpdateImages = IsInUI;
 			
 			WasStart = true;
 		}
@@ -251,7 +253,6 @@ public class CharacterDefinition : MonoBehaviour {
 						
 						if(!swpd.TargetImage)
 						{
-							WasFirstUpdateImages = true;
                             //Try find the sprites
 							Transform[] path = CharacterModel.GetComponentsInChildren<Transform>(true);
                             foreach (Transform t in path)

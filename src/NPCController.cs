@@ -253,10 +253,10 @@ public class NPCController : MonoBehaviour {
           if (NextWay.CurrentNPC == null || NextWay.CurrentNPC == this) {
             NextWay.CurrentNPC = this;
             // RandomDir jitters the target so visitors don't walk in straight lines.
-            float PrevDist = (Position - NextWay.transform.position + RandomDir).magnitude;
+            float PrevDist = (Position - NextWay.transform.position - RandomDir).magnitude;
             Position += (((NextWay.transform.position + RandomDir) - Position).normalized) * MoveSpeed * Time.deltaTime;
             
-            float CurrDist = (Position - NextWay.transform.position + RandomDir).magnitude;
+            float CurrDist = (Position - NextWay.transform.position - RandomDir).magnitude;
             // Arrival is detected when the distance stops shrinking, which avoids overshooting
             // back and forth at high speed or large frame times.
             if (CurrDist < 0.0001f || PrevDist < CurrDist) {

@@ -106,6 +106,7 @@ public class ThiefTests
 		Assert.True(portrait.IsInUI);
 		Assert.All(portrait.CharacterModel.GetComponentsInChildren<SpriteRenderer>(true), r => Assert.False(r.enabled));
 		Assert.All(portrait.CharacterModel.GetComponentsInChildren<Image>(true), i => Assert.True(i.enabled && i.sprite));
+		Assert.All(portrait.Definitions, e => Assert.True(e.SwapDatas[0].TargetImage));
 
 		Match.CookTurn();
 		Play.Run("wait 1");
