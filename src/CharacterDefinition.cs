@@ -176,6 +176,15 @@ public class CharacterDefinition : MonoBehaviour {
 
         return true;
     }
+
+	/// <summary>
+	/// Gives a copy made by CopyComponent its own elements, so later changes to the original's
+	/// variations don't reach it.
+	/// </summary>
+	public void DetachDefinitions()
+	{
+		Definitions = Definitions.ConvertAll(e => new ElementDefinition { VariationID = e.VariationID, SwapDatas = e.SwapDatas });
+	}
     
     //This function make sure that the CharacterModel exsist
     public void CheckIsCharacterModel()

@@ -33,7 +33,7 @@ public class Sensor : MonoBehaviour {
             // A copy is stored so later appearance changes don't alter the memory; it is disabled
             // so it never runs.
             tToModifie.Def = GameController.Get().CopyComponent(tNPC.MyCharacterDefinition);
-            tToModifie.Def.Definitions = tToModifie.Def.Definitions.ConvertAll(e => new CharacterDefinition.ElementDefinition { VariationID = e.VariationID, SwapDatas = e.SwapDatas });
+            tToModifie.Def.DetachDefinitions();
             tToModifie.Def.enabled = false;
             Memory.Add(tToModifie);
           }
@@ -62,7 +62,7 @@ public class Sensor : MonoBehaviour {
           if (tToModifie == null) {
             tToModifie = new MemoryEntry();
             tToModifie.Def = GameController.Get().CopyComponent(tCurrentThief.GetComponent<ThiefController>().MyCharacterDefinition);
-            tToModifie.Def.Definitions = tToModifie.Def.Definitions.ConvertAll(e => new CharacterDefinition.ElementDefinition { VariationID = e.VariationID, SwapDatas = e.SwapDatas });
+            tToModifie.Def.DetachDefinitions();
             tToModifie.Def.enabled = false;
             Memory.Add(tToModifie);
           }

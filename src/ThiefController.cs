@@ -184,7 +184,7 @@ public class ThiefController : MonoBehaviour
 
                         //Remember I used a skill
                         Nearby.DefAfterUse = Nearby.CopyComponent<CharacterDefinition>(MyCharacterDefinition);
-                        Nearby.DefAfterUse.Definitions = Nearby.DefAfterUse.Definitions.ConvertAll(e => new CharacterDefinition.ElementDefinition { VariationID = e.VariationID, SwapDatas = e.SwapDatas });
+                        Nearby.DefAfterUse.DetachDefinitions();
                         Nearby.DefAfterUse.enabled = false;
 
                         Nearby.SetWasUsed(true);

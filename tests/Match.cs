@@ -30,12 +30,13 @@ public static class Match
 		Assert.DoesNotContain("not pressed", Play.Run("press CockTutorial"));
 	}
 
-	/// <summary>Places someone, body included, as a teleport does.</summary>
+	/// <summary>The first point of that kind.</summary>
 	public static WayPoint Stall(WayPoint.PointTypeEnum kind) => Level.Current.Points.First(p => p.PointType == kind);
 
 	/// <summary>The text of the last bubble that someone spoke.</summary>
 	public static string Said(Component who) => who.GetComponent<Speech>().LastDialogue.GetComponentInChildren<UnityEngine.UI.Text>().text;
 
+	/// <summary>Places someone, body included, as a teleport does.</summary>
 	public static void Put(GameObject who, Vector3 where)
 	{
 		who.transform.position = where;
