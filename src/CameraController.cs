@@ -11,10 +11,6 @@ public class CameraController : MonoBehaviour
 
     private Vector3 NewCameraPos;
 
-    public CameraController()
-    {
-    }
-
     private void Awake()
     {
         this.NewCameraPos = base.transform.position;

@@ -3,10 +3,6 @@ using UnityEngine.UI;
 
 public class ChangeClothes : MonoBehaviour
 {
-    public ChangeClothes()
-    {
-    }
-
     /// <summary>
     /// One-shot skill: disables its own button, then gives the thief a random disguise from its
     /// definitions, which may be the current one.

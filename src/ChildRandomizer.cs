@@ -15,10 +15,6 @@ public class ChildRandomizer : MonoBehaviour
     private List<GameObject> Children = new List<GameObject>();
     private int LastID = -1;
 
-    public ChildRandomizer()
-    {
-    }
-
     private void Awake()
     {
         if (this.AlreadyRandomized)

@@ -22,10 +22,6 @@ public class CockController : MonoBehaviour
     public AudioSource FootSource;
     public GameObject QuestionedGuy;
 
-    public CockController()
-    {
-    }
-
     /// <summary>
     /// Builds the visual character as a child so flipping its scale mirrors the sprite without
     /// touching the body.

@@ -5,10 +5,6 @@ using UnityEngine;
 /// </summary>
 public class DisableSpriteOnAwake : MonoBehaviour
 {
-    public DisableSpriteOnAwake()
-    {
-    }
-
     private void Awake()
     {
         var component = base.GetComponent<SpriteRenderer>();

@@ -5,10 +5,6 @@ using UnityEngine;
 /// </summary>
 public class ELVONEXGraphicIgnoreRaycast : MonoBehaviour, ICanvasRaycastFilter
 {
-    public ELVONEXGraphicIgnoreRaycast()
-    {
-    }
-
     public bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
     {
         return false;

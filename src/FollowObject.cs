@@ -9,10 +9,6 @@ public class FollowObject : MonoBehaviour
     public GameObject Target;
     public Vector3 Offset;
 
-    public FollowObject()
-    {
-    }
-
     private void Update()
     {
         base.transform.position = Camera.main.WorldToScreenPoint(Target.transform.position + Offset);

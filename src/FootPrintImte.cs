@@ -5,10 +5,6 @@ using UnityEngine;
 /// </summary>
 public class FootPrintImte : MonoBehaviour
 {
-    public FootPrintImte()
-    {
-    }
-
     private void Start()
     {
     }

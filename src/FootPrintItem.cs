@@ -10,10 +10,6 @@ public class FootPrintItem : MonoBehaviour
     public GameObject FootPrintPrefab;
     public Sprite Vis;
 
-    public FootPrintItem()
-    {
-    }
-
     private void Start()
     {
     }
