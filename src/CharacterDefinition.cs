@@ -191,7 +191,7 @@ public class CharacterDefinition : MonoBehaviour {
     {
         if (!CharacterModel)
         {
-			CharacterModel = (GameObject)Instantiate(CharacterModelPrefab);
+			CharacterModel = Instantiate(CharacterModelPrefab);
 			CharacterModel.transform.parent = transform;
             CharacterModel.transform.localPosition = new Vector3(0, OffsetY, 0);
             CharacterAnimator = CharacterModel.GetComponent<Animator>();

@@ -58,7 +58,7 @@ public class ChildRandomizer : MonoBehaviour
                 // Skews toward 1: a weight of 1-(1-u)^3 gives a 0.875 chance of landing above 0.5,
                 // so later children are favoured.
                 var weight = 1f - Mathf.Pow(1f - Random.value, 3f);
-                index = (int)((float)this.Children.Count * weight);
+                index = (int)(this.Children.Count * weight);
                 // Guards the rare case where the weight rounds up to exactly 1.
                 if (index >= this.Children.Count)
                 {

@@ -74,7 +74,7 @@ public class CockController : MonoBehaviour
             }
         }
         // Sets the transform and also hands the same position to the rigidbody.
-        this.MyBody.MovePosition((Vector2)(base.transform.position = base.transform.position + move * this.MoveSpeed * Time.deltaTime));
+        this.MyBody.MovePosition(base.transform.position = base.transform.position + move * this.MoveSpeed * Time.deltaTime);
         var localScale = MyCharacterDefinition.transform.localScale;
         if (x != 0f)
         {

@@ -280,7 +280,7 @@ public class GameController : MonoBehaviour
 						
 						CookUI.SetActive(true);
 						
-						Cook = (GameObject)Instantiate(CookPrefab);
+						Cook = Instantiate(CookPrefab);
 						
 						//Cook start point
 						MainCameraController.TargetPosition = new Vector3(Cook.transform.position.x, Cook.transform.position.y, Camera.main.gameObject.transform.position.z);
@@ -321,7 +321,7 @@ public class GameController : MonoBehaviour
 						PhaseTimer = 0;
 						ThiefUI.SetActive(true);
 						
-						Thief = (GameObject)Instantiate(ThiefPrefab);
+						Thief = Instantiate(ThiefPrefab);
 						
 						GameObject point = WayPoints[Random.Range(0, WayPoints.Count)].gameObject;
 						Thief.transform.position = point.transform.position;
@@ -329,7 +329,7 @@ public class GameController : MonoBehaviour
 						// Copies the thief's definition before time has run, so the portrait shows
 						// the outfit the thief starts with. The copy records no history and draws
 						// with UI Images under Portrait, not SpriteRenderers.
-						RememberedDefinition = (GameObject)Instantiate(Thief.GetComponent<ThiefController>().MyCharacterDefinition.gameObject);
+						RememberedDefinition = Instantiate(Thief.GetComponent<ThiefController>().MyCharacterDefinition.gameObject);
 						CharacterDefinition ghostDef = RememberedDefinition.GetComponent<CharacterDefinition>();
 						if(ghostDef.CharacterModel)
 						{
@@ -644,7 +644,7 @@ public class GameController : MonoBehaviour
 	{
 		// Clones the prefab under the prefab's own parent, so the bubble is drawn on the same
 		// canvas. It removes itself after 5 seconds and follows the speaker.
-		GameObject dialObj = (GameObject)Instantiate(DialoguePrefab);
+		GameObject dialObj = Instantiate(DialoguePrefab);
 		dialObj.SetActive(true);
 		dialObj.transform.SetParent(DialoguePrefab.transform.parent);
 		

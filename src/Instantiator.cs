@@ -12,7 +12,7 @@ public class Instantiator : MonoBehaviour {
   /// </summary>
   void SpawnObject() {
     if (Prefab) {
-      GameObject NewObject = Instantiate(Prefab) as GameObject;
+      GameObject NewObject = Instantiate(Prefab);
       if (ObjectAsSpawnPoint) {
         NewObject.transform.position = ObjectAsSpawnPoint.transform.position;
       }

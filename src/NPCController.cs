@@ -48,7 +48,7 @@ public class NPCController : MonoBehaviour {
     if (CharacterDefinitionPrefab) {
 
 
-      GameObject CharacterObject = (GameObject)Instantiate(CharacterDefinitionPrefab);
+      GameObject CharacterObject = Instantiate(CharacterDefinitionPrefab);
       MyCharacterDefinition = CharacterObject.GetComponent<CharacterDefinition>();
       MyCharacterDefinition.transform.parent = transform;
       MyCharacterDefinition.transform.localPosition = Vector3.zero;

@@ -103,7 +103,7 @@ public class WayPoint : MonoBehaviour {
   /// </summary>
   public T CopyComponent<T>(T original) where T : Component {
     System.Type type = original.GetType();
-    Component copy = (Component)gameObject.AddComponent(type);
+    Component copy = gameObject.AddComponent(type);
     FieldInfo[] fields = type.GetFields();
     foreach (FieldInfo field in fields) {
       field.SetValue(copy, field.GetValue(original));
