@@ -25,11 +25,10 @@ public class CameraController : MonoBehaviour
         Camera.main.transform.position = this.NewCameraPos;
         if (this.CameraMoveLimitCollider)
         {
-            // Screen corners in world space: bottom-left, top-left, top-right, bottom-right; half
+            // Screen corners in world space: bottom-left, top-left and bottom-right; half
             // of their spread is the view's half-extent.
             Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(0f, 0f));
             Vector3 vector2 = Camera.main.ScreenToWorldPoint(new Vector3(0f, Screen.height));
-            Vector3 vector3 = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height));
             Vector3 vector4 = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0f));
             Vector3 position = Camera.main.transform.position;
             if (vector.x < this.CameraMoveLimitCollider.bounds.min.x)

@@ -82,8 +82,7 @@ public class CockController : MonoBehaviour
             // no input keeps the last facing.
             if (x > 0f)
             {
-                var currentScale = MyCharacterDefinition.transform.localScale;
-                localScale.x = -Mathf.Abs(currentScale.x);
+                localScale.x = -Mathf.Abs(MyCharacterDefinition.transform.localScale.x);
             }
             else if (x < 0f)
             {
@@ -201,8 +200,7 @@ public class CockController : MonoBehaviour
     {
         GameObject gameObject = null;
         float num = 0f;
-        var nPCs = GameController.Get().NPCs;
-        foreach (var current in nPCs)
+        foreach (var current in GameController.Get().NPCs)
         {
             var vector = current.transform.position - base.transform.position;
             if (vector.magnitude <= this.QueryRange)
@@ -231,8 +229,7 @@ public class CockController : MonoBehaviour
     {
         var num = 99999f;
         WayPoint result = null;
-        var wayPoints = GameController.Get().WayPoints;
-        foreach (var current in wayPoints)
+        foreach (var current in GameController.Get().WayPoints)
         {
             if (!current || current.PointType == WayPoint.PointTypeEnum.Default)
             {

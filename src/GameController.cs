@@ -293,11 +293,8 @@ public class GameController : MonoBehaviour
 						// This is the copy of the thief's starting outfit made in PRETHIEFPHASE,
 						// shown in the portrait as the cook's reference.
 						RememberedDefinition.SetActive(true);
-					
-						Vector3 ppos = Camera.main.ScreenToWorldPoint(new Vector3(0, 0));
-                		ppos.z = 10;
 						
-						GameObject speech = GameController.Get().DoTheSpeech("Dej mie moje kluski! Kaj ten kradziok citnoł…?", Cook.gameObject);
+						GameController.Get().DoTheSpeech("Dej mie moje kluski! Kaj ten kradziok citnoł…?", Cook.gameObject);
 					}
 					break;
 					

@@ -193,7 +193,7 @@ public class ThiefController : MonoBehaviour
                         Nearby.UsedAtTimeSinceStartStamp = GameController.Get().PhaseTimer;
 
                         // Generate particle
-                        GameObject dust = Instantiate(GameController.Get().CoalEffect, transform.position, Quaternion.identity) as GameObject;
+                        Instantiate(GameController.Get().CoalEffect, transform.position, Quaternion.identity);
                         GetComponent<Speech>().Speak(
                             GameController.Get().ChangeClothesTexts[Random.Range(0, GameController.Get().ChangeClothesTexts.Length)]
                         );
