@@ -27,27 +27,27 @@ public class CameraController : MonoBehaviour
         {
             // Screen corners in world space: bottom-left, top-left and bottom-right; half
             // of their spread is the view's half-extent.
-            Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(0f, 0f));
-            Vector3 vector2 = Camera.main.ScreenToWorldPoint(new Vector3(0f, Screen.height));
-            Vector3 vector4 = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0f));
+            Vector3 bottomLeft = Camera.main.ScreenToWorldPoint(new Vector3(0f, 0f));
+            Vector3 topLeft = Camera.main.ScreenToWorldPoint(new Vector3(0f, Screen.height));
+            Vector3 bottomRight = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0f));
             Vector3 position = Camera.main.transform.position;
-            if (vector.x < this.CameraMoveLimitCollider.bounds.min.x)
+            if (bottomLeft.x < this.CameraMoveLimitCollider.bounds.min.x)
             {
                 // Example: bounds min x 0 and view width 10 put the camera centre at x 5, so the
                 // left edge sits on the bound.
-                position.x = this.CameraMoveLimitCollider.bounds.min.x + (vector4.x - vector.x) * 0.5f;
+                position.x = this.CameraMoveLimitCollider.bounds.min.x + (bottomRight.x - bottomLeft.x) * 0.5f;
             }
-            if (vector4.x > this.CameraMoveLimitCollider.bounds.max.x)
+            if (bottomRight.x > this.CameraMoveLimitCollider.bounds.max.x)
             {
-                position.x = this.CameraMoveLimitCollider.bounds.max.x - (vector4.x - vector.x) * 0.5f;
+                position.x = this.CameraMoveLimitCollider.bounds.max.x - (bottomRight.x - bottomLeft.x) * 0.5f;
             }
-            if (vector.y < this.CameraMoveLimitCollider.bounds.min.y)
+            if (bottomLeft.y < this.CameraMoveLimitCollider.bounds.min.y)
             {
-                position.y = this.CameraMoveLimitCollider.bounds.min.y + (vector2.y - vector.y) * 0.5f;
+                position.y = this.CameraMoveLimitCollider.bounds.min.y + (topLeft.y - bottomLeft.y) * 0.5f;
             }
-            if (vector2.y > this.CameraMoveLimitCollider.bounds.max.y)
+            if (topLeft.y > this.CameraMoveLimitCollider.bounds.max.y)
             {
-                position.y = this.CameraMoveLimitCollider.bounds.max.y - (vector2.y - vector.y) * 0.5f;
+                position.y = this.CameraMoveLimitCollider.bounds.max.y - (topLeft.y - bottomLeft.y) * 0.5f;
             }
             // NewCameraPos keeps the unclamped value, so the next frame starts lerping from there,
             // not from the clamped position.

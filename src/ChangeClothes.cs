@@ -10,14 +10,14 @@ public class ChangeClothes : MonoBehaviour
     public void Use()
     {
         base.GetComponent<Button>().interactable = false;
-        ThiefController component = GameController.Get().Thief.GetComponent<ThiefController>();
+        ThiefController thief = GameController.Get().Thief.GetComponent<ThiefController>();
         // The count is never used, but indexing throws if the first definition has no swap data.
-        int count = component.MyCharacterDefinition.Definitions[0].SwapDatas[0].SpritesToSwap.Count;
-        int index = Random.Range(0, component.MyCharacterDefinition.Definitions.Count);
-        component.MyCharacterDefinition.ChangeVariation(component.MyCharacterDefinition.Definitions[index], -1);
-        component.GetComponent<AudioSource>().PlayOneShot(GameController.Get().ClothesChangeSND);
-        component.GetComponent<AudioSource>().PlayOneShot(GameController.Get().UsedSkillSND);
-        Object.Instantiate<GameObject>(GameController.Get().CoalEffect, component.transform.position, Quaternion.identity);
-        component.GetComponent<Speech>().Speak(GameController.Get().ChangeClothesTexts[Random.Range(0, GameController.Get().ChangeClothesTexts.Length)]);
+        int count = thief.MyCharacterDefinition.Definitions[0].SwapDatas[0].SpritesToSwap.Count;
+        int index = Random.Range(0, thief.MyCharacterDefinition.Definitions.Count);
+        thief.MyCharacterDefinition.ChangeVariation(thief.MyCharacterDefinition.Definitions[index], -1);
+        thief.GetComponent<AudioSource>().PlayOneShot(GameController.Get().ClothesChangeSND);
+        thief.GetComponent<AudioSource>().PlayOneShot(GameController.Get().UsedSkillSND);
+        Object.Instantiate<GameObject>(GameController.Get().CoalEffect, thief.transform.position, Quaternion.identity);
+        thief.GetComponent<Speech>().Speak(GameController.Get().ChangeClothesTexts[Random.Range(0, GameController.Get().ChangeClothesTexts.Length)]);
     }
 }

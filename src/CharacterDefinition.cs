@@ -164,9 +164,9 @@ public class CharacterDefinition : MonoBehaviour {
 	public bool Compare(CharacterDefinition def)
 	{
         int i = 0;
-		foreach (ElementDefinition distinct in Definitions)
+		foreach (ElementDefinition element in Definitions)
         {
-			if (distinct.VariationID != def.Definitions[i].VariationID)
+			if (element.VariationID != def.Definitions[i].VariationID)
             {
                 return false;
             }
@@ -395,13 +395,13 @@ public class CharacterDefinition : MonoBehaviour {
 		{
 			Vector3 scale = transform.localScale;
 			
-			var pos = transform.position - PrevPosition;
+			var step = transform.position - PrevPosition;
 			
-			var speed1 = pos.magnitude;
+			var distance = step.magnitude;
 			
-			speed = speed1 / Time.deltaTime;
+			speed = distance / Time.deltaTime;
 			
-			if (Mathf.Abs(speed1) > 0.001f)
+			if (Mathf.Abs(distance) > 0.001f)
             {
 
                 var threshold = 0.005f;
@@ -412,13 +412,13 @@ public class CharacterDefinition : MonoBehaviour {
                     threshold = 0.01f;
                 }
 
-                if (pos.x > threshold)
+                if (step.x > threshold)
                 {
                     // Moving right flips the sprite with a negative x scale; the art faces left by
                     // default.
                     scale.x = -Mathf.Abs(transform.localScale.x);
                 }
-                else if (pos.x < -threshold)
+                else if (step.x < -threshold)
                 {
                     scale.x = Mathf.Abs(transform.localScale.x);
                 }

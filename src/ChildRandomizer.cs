@@ -29,21 +29,21 @@ public class ChildRandomizer : MonoBehaviour
     {
         Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>(true);
         this.Children.Clear();
-        foreach (Transform transform in componentsInChildren)
+        foreach (Transform child in componentsInChildren)
         {
             // Only direct children; GetComponentsInChildren also returns this transform and deeper
             // descendants.
-            if (transform.parent == base.transform)
+            if (child.parent == base.transform)
             {
                 if (this.ActivateManyObjects)
                 {
-                    transform.gameObject.SetActive(Random.value >= 0.5f);
+                    child.gameObject.SetActive(Random.value >= 0.5f);
                 }
                 else
                 {
-                    transform.gameObject.SetActive(false);
+                    child.gameObject.SetActive(false);
                 }
-                this.Children.Add(transform.gameObject);
+                this.Children.Add(child.gameObject);
             }
         }
         var attempts = 15;

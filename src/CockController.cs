@@ -156,15 +156,15 @@ public class CockController : MonoBehaviour
                             var known = false;
                             // Only the first matching memory sets the target; sensors without a
                             // match answer negatively, and persons without a Sensor say nothing.
-                            foreach (var current in sensor.Memory)
+                            foreach (var memory in sensor.Memory)
                             {
-                                if (!current.Def.Compare(rememberedDefinition))
+                                if (!memory.Def.Compare(rememberedDefinition))
                                 {
                                     continue;
                                 }
 
                                 known = true;
-                                this.SetTarget(current.LastThiefPosition);
+                                this.SetTarget(memory.LastThiefPosition);
                                 person.GetComponent<Speech>().Speak(GameController.Get().KnowTexts[Random.Range(0, GameController.Get().KnowTexts.Length)]);
                                 base.GetComponent<AudioSource>().PlayOneShot(GameController.Get().AnswerPositiveSND);
                                 if (npc && npc.MyCharacterDefinition && npc.MyCharacterDefinition.CharacterAnimator)
@@ -198,36 +198,36 @@ public class CockController : MonoBehaviour
     /// </summary>
     private GameObject GetNearbyNPC()
     {
-        GameObject gameObject = null;
-        float num = 0f;
+        GameObject nearest = null;
+        float nearestDistance = 0f;
         foreach (var current in GameController.Get().NPCs)
         {
-            var vector = current.transform.position - base.transform.position;
-            if (vector.magnitude <= this.QueryRange)
+            var offset = current.transform.position - base.transform.position;
+            if (offset.magnitude <= this.QueryRange)
             {
-                if (!gameObject)
+                if (!nearest)
                 {
-                    num = vector.magnitude;
-                    gameObject = current.gameObject;
+                    nearestDistance = offset.magnitude;
+                    nearest = current.gameObject;
                 }
                 else
                 {
-                    if (vector.magnitude < num)
+                    if (offset.magnitude < nearestDistance)
                     {
-                        gameObject = current.gameObject;
-                        num = vector.magnitude;
+                        nearest = current.gameObject;
+                        nearestDistance = offset.magnitude;
                     }
                 }
             }
         }
-        return gameObject;
+        return nearest;
     }
     /// <summary>
-    /// Nearest stall inside QueryRange; sinks are always skipped.
+    /// Nearest stall inside QueryRange; plain walk points are always skipped.
     /// </summary>
     private WayPoint GetNearbyStall(bool onlyUsed = true, bool onlyNotQueried = true)
     {
-        var num = 99999f;
+        var nearestDistance = 99999f;
         WayPoint result = null;
         foreach (var current in GameController.Get().WayPoints)
         {
@@ -247,13 +247,13 @@ public class CockController : MonoBehaviour
                 continue;
             }
 
-            var magnitude = (current.transform.position - base.transform.position).magnitude;
-            if (!(magnitude < num) || !(magnitude < this.QueryRange))
+            var distance = (current.transform.position - base.transform.position).magnitude;
+            if (!(distance < nearestDistance) || !(distance < this.QueryRange))
             {
                 continue;
             }
 
-            num = magnitude;
+            nearestDistance = distance;
             result = current;
         }
         return result;
@@ -270,8 +270,8 @@ public class CockController : MonoBehaviour
         {
             if (GameController.Get().Thief != null)
             {
-                var vector = GameController.Get().Thief.transform.position - base.transform.position;
-                result = (vector.magnitude > this.QueryRange ? null : GameController.Get().Thief);
+                var toThief = GameController.Get().Thief.transform.position - base.transform.position;
+                result = (toThief.magnitude > this.QueryRange ? null : GameController.Get().Thief);
             }
             else
             {
@@ -280,11 +280,11 @@ public class CockController : MonoBehaviour
         }
         else if (GameController.Get().Thief != null)
         {
-            var vector2 = GameController.Get().Thief.transform.position - base.transform.position;
-            if (vector2.magnitude <= this.QueryRange)
+            var toThief = GameController.Get().Thief.transform.position - base.transform.position;
+            if (toThief.magnitude <= this.QueryRange)
             {
-                var vector3 = nearbyNPC.gameObject.transform.position - base.transform.position;
-                result = (vector2.magnitude < vector3.magnitude ? GameController.Get().Thief : nearbyNPC);
+                var toNPC = nearbyNPC.gameObject.transform.position - base.transform.position;
+                result = (toThief.magnitude < toNPC.magnitude ? GameController.Get().Thief : nearbyNPC);
             }
             else
             {

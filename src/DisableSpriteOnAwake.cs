@@ -7,10 +7,10 @@ public class DisableSpriteOnAwake : MonoBehaviour
 {
     private void Awake()
     {
-        var component = base.GetComponent<SpriteRenderer>();
-        if (component)
+        var spriteRenderer = base.GetComponent<SpriteRenderer>();
+        if (spriteRenderer)
         {
-            component.enabled = false;
+            spriteRenderer.enabled = false;
         }
         base.enabled = false;
     }

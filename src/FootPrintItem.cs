@@ -21,15 +21,15 @@ public class FootPrintItem : MonoBehaviour
     public void Use()
     {
         var found = false;
-        var component = GameController.Get().Thief.GetComponent<ThiefController>();
+        var thief = GameController.Get().Thief.GetComponent<ThiefController>();
         // Every stored footprint inside the radius gets its own marker; none are de-duplicated.
-        foreach (var current in component.FootPrints)
+        foreach (var footPrint in thief.FootPrints)
         {
-            var vector = current - GameController.Get().Cook.transform.position;
-            if (vector.magnitude <= this.FootPrintRange)
+            var offset = footPrint - GameController.Get().Cook.transform.position;
+            if (offset.magnitude <= this.FootPrintRange)
             {
                 var fpg = Object.Instantiate<GameObject>(this.FootPrintPrefab);
-                fpg.transform.position = current;
+                fpg.transform.position = footPrint;
                 found = true;
             }
         }

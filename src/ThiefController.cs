@@ -248,7 +248,7 @@ public class ThiefController : MonoBehaviour
     public GameObject GetNearbyNPC()
     {
         GameObject TalkTarget = null;
-        float culd = 0.0f;
+        float CurrentLowestDistance = 0.0f;
         List<NPCController> npcs = GameController.Get().NPCs;
         foreach (NPCController npc in npcs)
         {
@@ -258,13 +258,13 @@ public class ThiefController : MonoBehaviour
             {
                 if (TalkTarget == null)
                 {
-                    culd = dif.magnitude;
+                    CurrentLowestDistance = dif.magnitude;
                     TalkTarget = npc.gameObject;
                 }
-                else if (dif.magnitude < culd)
+                else if (dif.magnitude < CurrentLowestDistance)
                 {
                     TalkTarget = npc.gameObject;
-                    culd = dif.magnitude;
+                    CurrentLowestDistance = dif.magnitude;
                 }
             }
         }

@@ -22,9 +22,9 @@ public class TileArray : MonoBehaviour
             {
                 for (int y=0; y<RepatY; y++)
                 {
-                    GameObject COP = Instantiate(TilePrefab);
-                    COP.transform.parent = transform;
-                    COP.transform.localPosition = new Vector3(OffsetInAxis.x * x, OffsetInAxis.y * y, 0.0f);
+                    GameObject Tile = Instantiate(TilePrefab);
+                    Tile.transform.parent = transform;
+                    Tile.transform.localPosition = new Vector3(OffsetInAxis.x * x, OffsetInAxis.y * y, 0.0f);
                 }
             }
             TilePrefab.SetActive(false);
